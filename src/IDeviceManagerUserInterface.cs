@@ -1,0 +1,7 @@
+namespace DeviceManager
+{
+    internal interface IDeviceManagerUserInterface
+    {
+        void Log(string message, bool invoke = true);
+    }
+}
