@@ -143,7 +143,7 @@ namespace DeviceManager
                             }
                             catch (SocketException se)
                             {
-                                if (se.SocketErrorCode != SocketError.TimedOut) throw se;
+                                if (se.SocketErrorCode != SocketError.TimedOut && se.SocketErrorCode != SocketError.WouldBlock) throw se;
                                 else
                                 {
                                     recdel++;
