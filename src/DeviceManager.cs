@@ -55,7 +55,7 @@ namespace DeviceManager
             }
 
 
-            public bool IsRunning { get { return _accept_worker != null && _accept_worker.ThreadState == ThreadState.Running; } }
+            public bool IsRunning { get { return _accept_worker != null && _accept_worker.IsAlive; } }
 
 
             private void AcceptProc(object ep)
@@ -237,7 +237,7 @@ namespace DeviceManager
                 public bool Busy;
                 public byte[] Response;
 
-                public IPEndPoint EndPoint { get { if (Socket != null) return ((IPEndPoint)Socket.RemoteEndPoint); else return null; } }
+                public IPEndPoint EndPoint;
 
                 public TcpPeerInfo()
                 {
@@ -272,7 +272,7 @@ namespace DeviceManager
             }
 
 
-            public bool IsRunning { get { return _sockets_worker != null && _sockets_worker.ThreadState == ThreadState.Running; } }
+            public bool IsRunning { get { return _sockets_worker != null && _sockets_worker.IsAlive; } }
 
 
 
@@ -328,7 +328,7 @@ namespace DeviceManager
 
                                 if (peer == null)
                                 {
-                                    peer = new TcpPeerInfo();
+                                    peer = new TcpPeerInfo { EndPoint = _ep };
                                     _lastpeer = peer;
                                     _peers.Add(peer);
                                 }
@@ -350,9 +350,10 @@ namespace DeviceManager
 
                                             peer.Response = new byte[peer.Socket.ReceiveBufferSize];
 
-                                            peer.Socket.Connect(_ep);
+                                            IAsyncResult ar = peer.Socket.BeginConnect(_ep, null, null);
+                                            if (!ar.AsyncWaitHandle.WaitOne(_connect_timeout)) throw new SocketException((int)SocketError.TimedOut);
+                                            peer.Socket.EndConnect(ar);
                                             try { _notify_callback(new TcpNotification(peer.EndPoint.Address, TcpNotificationType.Connect, null, null)); } catch (Exception e1) { System.Diagnostics.Debug.Print("Необработанная ошибка в обработчике уведомления при подключении нового сокета менеджера команд TCP: {0}", e1.Message); }
-                                            Thread.Sleep(_connect_timeout);
                                         }
 
                                         if (!peer.Socket.Connected) throw new SocketException((int)SocketError.ConnectionAborted);
@@ -381,6 +382,7 @@ namespace DeviceManager
                                     }
                                 });
                                 trd.Start();
+                                trd.Join();
                             }
                             catch (Exception e1)
                             {
@@ -586,11 +588,11 @@ namespace DeviceManager
                     default: throw new Exception(string.Format("Неизвестный тип уведомления менеджера команд TCP"));
                 }
 
-                TcpReady = true;
+                TcpReady = n.Type != TcpSender.TcpNotificationType.Shutdown && n.Type != TcpSender.TcpNotificationType.CriticalError;
             }
             catch (Exception err)
             {
-                TcpReady = true;
+                TcpReady = n.Type != TcpSender.TcpNotificationType.Shutdown && n.Type != TcpSender.TcpNotificationType.CriticalError;
                 _ui.Log(err.Message);
             }
         }

@@ -96,19 +96,29 @@ namespace DeviceManager.Tests
             }
         }
 
+        static int Count(MainForm form, string text)
+        {
+            return form.txtLog.Lines.Count(l => l.Contains(text));
+        }
+
         [Fact]
         public void WindowSendsCommandWithChecksumAndLogsHubAcknowledgement()
         {
             TcpListener hub = new TcpListener(IPAddress.Loopback, 0);
             hub.Start();
-            byte[] received = null;
+            List<byte[]> received = new List<byte[]>();
             Thread device = new Thread(() =>
             {
                 using (Socket s = hub.AcceptSocket())
                 {
                     byte[] buf = new byte[100];
-                    received = buf.Take(s.Receive(buf)).ToArray();
-                    s.Send(new byte[] { 0, 0, 0, 0, 0x41 });
+                    int n;
+                    while ((n = s.Receive(buf)) > 0)
+                    {
+                        lock (received) received.Add(buf.Take(n).ToArray());
+                        Thread.Sleep(1000);
+                        s.Send(new byte[] { 0, 0, 0, 0, 0x41 });
+                    }
                 }
             });
             device.IsBackground = true;
@@ -118,16 +128,32 @@ namespace DeviceManager.Tests
             {
                 form.Show();
                 form.txtListenPort.Text = FreePort().ToString();
-                form.txtHubPort.Text = ((IPEndPoint)hub.LocalEndpoint).Port.ToString();
+                string hubPort = ((IPEndPoint)hub.LocalEndpoint).Port.ToString();
+                form.txtHubPort.Text = hubPort;
                 form.txtCommand.Text = "01 A0 FF";
 
                 form.btnStart.PerformClick();
                 form.btnSend.PerformClick();
 
-                Assert.True(Wait(() => form.txtLog.Text.Contains("Хаб подтвердил команду"), 20000), form.txtLog.Text);
+                // Вторая команда, пока хаб ещё не ответил на первую, отклоняется и не рвёт обмен
+                Assert.True(Wait(() => { lock (received) return received.Count == 1; }, 20000), form.txtLog.Text);
+                form.btnSend.PerformClick();
+                Assert.True(Wait(() => Count(form, "Хаб подтвердил команду") == 1), form.txtLog.Text);
+                Assert.Contains("Менеджер команд TCP занят", form.txtLog.Text);
+
+                // После ошибки на другом адресе команда хабу идёт по уже открытому соединению
+                Thread.Sleep(300);
+                form.txtHubPort.Text = FreePort().ToString();
+                form.btnSend.PerformClick();
+                Assert.True(Wait(() => Count(form, "Ошибка обработки команд TCP") == 2), form.txtLog.Text);
+                Thread.Sleep(300);
+                form.txtHubPort.Text = hubPort;
+                form.btnSend.PerformClick();
+                Assert.True(Wait(() => Count(form, "Хаб подтвердил команду") == 2), form.txtLog.Text);
                 form.Close();
             }
-            Assert.Equal(new byte[] { 0x01, 0xA0, 0xFF, 0x5E }, received);
+            Assert.Equal(new byte[] { 0x01, 0xA0, 0xFF, 0x5E }, received[0]);
+            Assert.Equal(2, received.Count);
             hub.Stop();
         }
 
